@@ -1,0 +1,45 @@
+using XF = Xamarin.Forms;
+
+namespace BracketMaster.Models
+{
+    /// <summary>
+    /// Values map one-to-one to menu pages; reordering changes any stored or compared numbers.
+    /// </summary>
+    public enum MenuItemType
+    {
+        Start,
+        Year,
+        Round,
+        Region,
+        Conference,
+        Team,
+        Location,
+        Routes,
+        SearchGames,
+        SearchResults,
+        TeamHistory,
+    }
+    public class HomeMenuItem
+    {
+
+		private string iconSource = string.Empty;
+		public MenuItemType Id { get; set; }
+		public string Title { get; set; }
+		/// <summary>
+		/// The setter keeps the bare name; the UWP prefix is added on every read, so reading and
+		/// writing back adds it twice.
+		/// </summary>
+		public string IconSource {
+            get {
+				if (XF.Device.RuntimePlatform == "UWP") {
+					return $"Images/{iconSource}";
+				} else {
+					return iconSource;
+				}
+            }
+            set {
+                iconSource = value;
+            }
+        }
+    }
+}

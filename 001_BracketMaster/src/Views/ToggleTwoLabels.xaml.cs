@@ -1,0 +1,130 @@
+using System;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BracketMaster.Views
+{
+  [XamlCompilation (XamlCompilationOptions.Compile)]
+  public partial class ToggleTwoLabels : ContentView
+  {
+    public ToggleTwoLabels()
+    {
+      InitializeComponent();
+      // Seeds both captions with empty strings, so each caption setter can read the other
+      // caption's Length.
+      SetValue (IsToggledProperty, true);
+      SetValue (TextOnProperty, string.Empty);
+      SetValue (TextOffProperty, string.Empty);
+      SetButtonState ();
+    }
+
+    void leftButton_Clicked (object sender, EventArgs e)
+    {
+      // Tapping the already selected button does nothing and raises no event.
+      if (!(bool)GetValue (IsToggledProperty))
+      {
+        SetValue (IsToggledProperty, true);
+        SetButtonState ();
+        // Raised after the state and the visuals are updated, so handlers see the new IsToggled.
+        Toggled?.Invoke (this, EventArgs.Empty);
+      }
+    }
+
+    void rightButton_Clicked (object sender, EventArgs e)
+    {
+      if ((bool)GetValue (IsToggledProperty))
+      {
+        SetValue (IsToggledProperty, false);
+        SetButtonState ();
+        Toggled?.Invoke (this, EventArgs.Empty);
+      }
+    }
+
+    /// <summary>
+    /// The selected button gets the green border at full opacity, and the other is dimmed to 0.4.
+    /// </summary>
+    void SetButtonState ()
+    {
+      if ((bool)GetValue (IsToggledProperty))
+      {
+        onButton.BorderColor = onColor;
+        onButton.Opacity = onOpacity;
+        offButton.BorderColor = offColor;
+        offButton.Opacity = offOpacity;
+      }
+      else
+      {
+        onButton.BorderColor = offColor;
+        onButton.Opacity = offOpacity;
+        offButton.BorderColor = onColor;
+        offButton.Opacity = onOpacity;
+      }
+    }
+
+    public event EventHandler Toggled;
+
+    double ButtonWidth = 112;
+
+    void SetButtonWidth (double newMaxLen)
+    {
+      // Width is eight units per character of the longer caption, from half the font size of 16.
+      // For example, a 10-character caption gives (10 * 16) / 2 = 80.
+      double newWidth = (newMaxLen * 16) / 2;
+
+      // Only writes WidthRequest when the width changes, so an unchanged width does not trigger a
+      // relayout.
+      if (newWidth != ButtonWidth)
+      {
+        ButtonWidth = newWidth;
+        onButton.WidthRequest = ButtonWidth;
+        offButton.WidthRequest = ButtonWidth;
+      }
+    }
+
+    public bool IsToggled
+    {
+      get { return (bool) GetValue (IsToggledProperty); }
+      set {SetValue (IsToggledProperty, value);}
+    }
+
+    public string TextOn
+    {
+      get { return (string) GetValue (TextOnProperty); }
+      set
+      {
+        // Sizes both buttons to the longer of the two captions, so they stay the same width.
+        double max_len = Math.Max (value.Length, ((string) GetValue (TextOffProperty)).Length);
+        SetButtonWidth (max_len);
+        SetValue (TextOnProperty, value);
+      }
+    }
+
+    public string TextOff
+    {
+      get { return (string) GetValue (TextOffProperty); }
+      set 
+      {
+        double max_len = Math.Max (value.Length, ((string) GetValue (TextOnProperty)).Length);
+        SetButtonWidth (max_len);
+        SetValue (TextOffProperty, value);
+      }
+    }
+
+    /// <summary>
+    /// TwoWay, so taps flow back to a bound source.
+    /// </summary>
+    public static readonly BindableProperty IsToggledProperty 
+      = BindableProperty.Create ("IsToggled", typeof (bool), typeof (ToggleTwoLabels), true, BindingMode.TwoWay);
+
+    public static readonly BindableProperty TextOnProperty 
+      = BindableProperty.Create ("TextOn", typeof (string), typeof (ToggleTwoLabels), string.Empty);
+
+    public static readonly BindableProperty TextOffProperty 
+      = BindableProperty.Create ("TextOff", typeof (string), typeof (ToggleTwoLabels), string.Empty);
+
+    static Color onColor = Color.DarkGreen;
+    static Color offColor = Color.Black;
+    static double onOpacity = 1.0, offOpacity = 0.4;
+  }
+}
