@@ -66,6 +66,7 @@ namespace BracketMaster.Models {
 		public enum PointDifferentialPriority
 		{
 			PriorityDefault,
+			PriorityByNone = PriorityDefault,
 			PriorityByLoser,
 			PriorityByWinner,
 			PriorityByOppSeed,

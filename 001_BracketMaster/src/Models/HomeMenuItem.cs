@@ -2,23 +2,6 @@ using XF = Xamarin.Forms;
 
 namespace BracketMaster.Models
 {
-    /// <summary>
-    /// Values map one-to-one to menu pages; reordering changes any stored or compared numbers.
-    /// </summary>
-    public enum MenuItemType
-    {
-        Start,
-        Year,
-        Round,
-        Region,
-        Conference,
-        Team,
-        Location,
-        Routes,
-        SearchGames,
-        SearchResults,
-        TeamHistory,
-    }
     public class HomeMenuItem
     {
 

@@ -1732,7 +1732,7 @@ namespace BracketMaster.ViewModels
 			if (round == 1)
 			{
 				Pick champCertPick = Picks[0][0];
-				Game game = champCertPick.Game;
+				game = champCertPick.Game;
 				if (game.Seed1Score > game.Seed2Score)
 				{
 					if (game.Seed1IsRound7Winner || game.Team1.Name.Length > 17)

@@ -6,7 +6,6 @@ using BracketMaster.Models;
 
 namespace BracketMaster.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class RatingScoresPage : SytelinContentPage
 	{
 		/// <summary>

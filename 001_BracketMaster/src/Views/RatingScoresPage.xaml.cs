@@ -3,9 +3,7 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using BracketMaster.Resx;
 using BracketMaster.ViewModels;
-using Plugin.MtAdmob.Interfaces;
 
 namespace BracketMaster.Views
 {
@@ -26,6 +24,7 @@ namespace BracketMaster.Views
             // Must run before BindingContext is set, since the XAML-built controls pick up the
             // bindings.
             InitializeComponent();
+            RatingScoresListView.ItemTemplate = CreateRatingScoresTemplate();
 
             // Create view model and bind the content page to it
             BindingContext = viewModel = new RatingScoresViewModel();

@@ -2,7 +2,6 @@ using System;
 using BracketMaster.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.MtAdmob.Interface;
 
 namespace BracketMaster.Views
 {

@@ -3,47 +3,19 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
-using BracketMaster.Helpers;
 using BracketMaster.Models;
 using BracketMaster.Services;
 using BracketMaster.Views.Helpers;
 using SQLite;
-using Meta.Numerics.Statistics;
 using Xamarin.Essentials;
 
 namespace BracketMaster.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class TeamBracketPage : SytelinContentPage
 	{
-		TeamBracketViewModel viewModel;
-
 		Label TheTourneyYear;
 		StackLayout BracketStack;
 		Label SeedHeaderLabel;
-
-		public TeamBracketPage()
-		{
-			InitializeComponent();
-
-			// The view model takes this page's Navigation, so it can push pages onto the same
-			// stack.
-			viewModel = new TeamBracketViewModel(Navigation);
-
-			BindingContext = viewModel;
-
-            // Ad visibility is decided once, here. Later changes to AdsIdVisible do not show or
-            // hide the banner.
-            if (viewModel.AdsIdVisible == false)
-            {
-                AdvertView.IsVisible = false;
-            }
-            else
-            {
-                AdvertView.IsVisible = true;
-                AdvertView.BindingContext = viewModel;
-            }
-		}
 
         void InitializeComponent()
         {
@@ -69,7 +41,7 @@ namespace BracketMaster.Views
             Resources.Add("RoundNameConverter", new RoundNameConverter());
             Resources.Add("GameView", new GameView());
 
-            SetBinding(TitleProperty, "Title");
+            this.SetBinding(TitleProperty, "Title");
 
             var helpItem = new ToolbarItem
             {
@@ -170,8 +142,7 @@ namespace BracketMaster.Views
             var gamesList = new ListView(ListViewCachingStrategy.RecycleElement);
             gamesList.SetBinding(ListView.ItemsSourceProperty, "Games");
             gamesList.SetBinding(ListView.IsRefreshingProperty, new Binding("IsBusy", BindingMode.OneWay));
-            var gameTemplate = new GameTemplate { root = this };
-            gamesList.ItemTemplate = new DataTemplate(gameTemplate.LoadDataTemplate);
+            gamesList.ItemTemplate = CreateGameTemplate();
 
             BracketStack = new StackLayout { Spacing = 3, Padding = new Thickness(0), Orientation = StackOrientation.Vertical, MinimumWidthRequest = 194 };
             BracketStack.SetBinding(VisualElement.IsVisibleProperty, "TourneyYear.TeamBirth.TourneySeason");
@@ -279,42 +250,6 @@ namespace BracketMaster.Views
             row.Children.Add(rankStack);
 
             return row;
-        }
-
-        async void BackClick(object sender, System.EventArgs e)
-        {
-            await Navigation.PopAsync(true);
-        }
-
-        async void FullBracketClicked(object sender, EventArgs e)
-        {
-            // Taps that arrive before TourneyYear is loaded do nothing. TeamBirth is read without
-            // its own check.
-            if (viewModel.TourneyYear != null)
-            {
-                // The bracket page's binding context is replaced with a scatter-graph view model,
-                // which receives DRtg first and ORtg second. Swapping them would swap the graph
-                // axes.
-                var bp = new BracketPage(BracketType.Tournament, viewModel.TourneyYear);
-                bp.BindingContext = new ScatterGraphViewModel(Navigation, viewModel.TourneyYear.TeamBirth.DRtg, viewModel.TourneyYear.TeamBirth.ORtg);
-                await Navigation.PushAsync(bp);
-            }
-        }
-
-        async void TeamHistoryClicked(object sender, EventArgs e)
-        {
-            if (viewModel.TourneyYear != null)
-            {
-                await Navigation.PushAsync(new TeamHistoryPage(viewModel.TourneyYear.TeamBirth.Team));
-            }
-        }
-
-        async void ConferenceClicked(object sender, System.EventArgs e)
-        {
-            if (viewModel.TourneyYear != null)
-            {
-                await Navigation.PushAsync(new ConferenceHistoryPage(viewModel.TourneyYear.TeamBirth.Conference));
-            }
         }
     }
 

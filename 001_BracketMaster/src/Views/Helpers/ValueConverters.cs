@@ -69,6 +69,22 @@ namespace BracketMaster.Views.Helpers
     }
 
     /// <summary>
+    /// Turns true into false and false into true, both ways.
+    /// </summary>
+    internal class InverseBoolConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return !(bool)value;
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return !(bool)value;
+        }
+    }
+
+    /// <summary>
     /// Clears the selection right after each tap so the same row can be tapped again and fire
     /// ItemSelected once more.
     /// </summary>
