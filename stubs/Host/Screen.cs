@@ -357,8 +357,8 @@ namespace BracketMaster.Host
                             lines.Add(One(null, htmlLine));
                     break;
                 case Image image:
-                    if (image.GestureRecognizers.Count > 0 && image.Source is FileImageSource file)
-                        lines.Add(One(file.File, $"[{file.File}]"));
+                    if (image.Source is FileImageSource file && !string.IsNullOrEmpty(file.File))
+                        lines.Add(One(file.File, image.GestureRecognizers.Count > 0 ? $"[{file.File}]" : $"<{file.File}>"));
                     break;
                 case ListView listView:
                     lines.AddRange(Rows(listView));

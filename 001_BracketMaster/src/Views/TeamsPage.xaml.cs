@@ -47,7 +47,6 @@ namespace BracketMaster.Views
         }
         private void SearchBar_TextChanged(object sender, TextChangedEventArgs e)
         {
-            TeamsListView.BeginRefresh();
             if (string.IsNullOrWhiteSpace(e.NewTextValue))
             {
                 // Blank or whitespace-only text restores the full list.
