@@ -154,11 +154,22 @@ namespace BracketMaster.Host
                 shownPage = top;
                 mainThread.Enqueue(() =>
                 {
+                    // As a renderer would, marks the page's elements drawn, so that layout runs.
+                    EnablePlatform(top);
+                    top.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
                     previous?.SendDisappearing();
                     top.SendAppearing();
                     top.Layout(new Rectangle(0, 0, Width, Height));
                 });
             }
+        }
+
+        static void EnablePlatform(Element element)
+        {
+            if (element is VisualElement visual)
+                visual.IsPlatformEnabled = true;
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+                EnablePlatform(child);
         }
 
         /// <summary>
