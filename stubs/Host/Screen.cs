@@ -333,7 +333,9 @@ namespace BracketMaster.Host
                         lines.Add(One(labelText.Trim(), labelText.Trim()));
                     break;
                 case Button button:
-                    lines.Add(One(button.Text, $"[{button.Text}]", button.SendClicked));
+                    // A button showing only an image is named by its image file, as a tappable image is.
+                    string buttonText = string.IsNullOrEmpty(button.Text) && button.ImageSource is FileImageSource buttonFile ? buttonFile.File : button.Text;
+                    lines.Add(One(buttonText, $"[{buttonText}]", button.SendClicked));
                     break;
                 case SearchBar searchBar:
                     lines.Add(One(null, $"(search: {(string.IsNullOrEmpty(searchBar.Text) ? searchBar.Placeholder : searchBar.Text)})"));
