@@ -36,6 +36,9 @@ namespace BracketMaster.Views
                 case MenuItemType.Sim:
                     page = new SimPage();
                     break;
+                case MenuItemType.MonteCarlo:
+                    page = new MonteCarloPage();
+                    break;
                 case MenuItemType.Seeds:
                     page = new SeedsPage();
                     break;

@@ -1,4 +1,4 @@
-using BracketMaster.Converters;
+using BracketMaster.Models;
 using BracketMaster.ViewModels;
 using System;
 using System.Collections.Generic;
@@ -14,6 +14,9 @@ namespace BracketMaster.Views
     public partial class MonteCarloPage : SytelinContentPage
     {
         readonly MonteCarloViewModel viewModel;
+
+        private static int pageAppearing = 0;
+        private static int showAdAfterViews = 4;
 
         private readonly IAdvertInterstitial advertInterstitial;
 
@@ -45,8 +48,7 @@ namespace BracketMaster.Views
         //! If MonteCarlo is done within X views, show ad
         private void CheckShowAd()
         {
-            // pageAppearing and showAdAfterViews are declared in another part of this partial
-            // class. Each appearance, simulation or sim-count change counts as one view.
+            // Each appearance, simulation or sim-count change counts as one view.
             pageAppearing = pageAppearing + 1;
             // Once the counter passes the threshold, it resets to 0 and the threshold grows by 2.
             // The gap between ad checks therefore widens each time, for example 3 views, then 5,
@@ -136,7 +138,7 @@ namespace BracketMaster.Views
             var monteCarloResult = (BracketMaster.Models.MonteCarloResult)((Image)sender).BindingContext;
             if (monteCarloResult?.Team?.Id > 0)
             {
-                GoToTeamBracketPage(monteCarloResult);
+                OpenTeamBracket(monteCarloResult);
             }
         }
 
@@ -145,48 +147,36 @@ namespace BracketMaster.Views
             var monteCarloResult = (BracketMaster.Models.MonteCarloResult)((Label)sender).BindingContext;
             if (monteCarloResult?.Team?.Id > 0)
             {
-                GoToTeamBracketPage(monteCarloResult);
+                OpenTeamBracket(monteCarloResult);
             }
         }
 
-        private async void GoToTeamBracketPage(BracketMaster.Models.MonteCarloResult monteCarloResult)
+        private async void OpenTeamBracket(MonteCarloResult monteCarloResult)
         {
-            var tournamentYear = viewModel.TourneyYear;
-            string sportName = "";
-            // Falls back to the year looked up by Id when Tournament is not loaded. Without a
-            // sport name, the Sport enum cannot be parsed, so navigation stops.
-            if (tournamentYear.Tournament != null) sportName = tournamentYear.Tournament.SportName;
-            else if (tournamentYear.Id > 0) sportName = viewModel.DataProvider.GetItemFromListById(tournamentYear.Id, viewModel.DataProvider.AllTournamentYears)?.Tournament?.SportName;
-            if (string.IsNullOrEmpty(sportName)) return;
-            var tournamentIdx = viewModel.DataProvider.GetTournamentIndexFromTourneyYear(tournamentYear);
-            var regionId = monteCarloResult.Team.RegionId;
-            var seed = monteCarloResult.Team.Seed;
-            var regionName = viewModel.DataProvider.GetAllRegions()?.Items?.Find(r => r.Id == regionId)?.Name;
+            Team team = monteCarloResult.Team.Team;
+            // Loads only when the list exists and is empty; if TeamBirths is null, the lifted
+            // comparison is false and nothing is loaded.
+            if (team != null && team.TeamBirths?.Count <= 0)
+            {
+                await viewModel.LoadTeamBirth(monteCarloResult.Team.Team);
+            }
 
-            // The Championship value is the tournament index plus one, so index 0 maps to
-            // Championship 1.
-            List<BracketMaster.Models.TeamSeed> allTeams = await viewModel.DataProvider.GetAllTeams((Sport)Enum.Parse(typeof(Sport), sportName), 
-                (BracketMaster.Models.Championship)(tournamentIdx + 1), viewModel.TourneyYear.Year);
-            var region = (from r in allTeams
-                         where r.Region == regionName && r.Seed == seed
-                         select r).FirstOrDefault();
-            if (region != null)
+            // Matches by the result's own entry Id, so the page opens the same season the
+            // simulation used.
+            TeamBirth teamBirth = monteCarloResult.Team.Team.TeamBirths
+                .Where(x => x.Id == monteCarloResult.Team.Id)
+                .FirstOrDefault();
+            // Swaps in the matching entry from the team's list, so the year and team below come
+            // from it.
+            monteCarloResult.Team = teamBirth;
+
+            TourneyYear tourneyYear = new TourneyYear
             {
-                // A region and seed match may be shared by more than one team. This narrows it by
-                // Id or TournamentTeamId, and falls through to the plain region and seed match
-                // below if that finds nothing.
-                region = allTeams.Find(r => r.Region == regionName.Trim() && r.Seed == monteCarloResult.Team.Seed && ((monteCarloResult.Team.Id > 0 && r.Id == monteCarloResult.Team.Id) || (monteCarloResult.Team.TournamentTeamId > 0 && r.TournamentTeamId == monteCarloResult.Team.TournamentTeamId)));
-            }
-            if (region == null)
-            {
-                region = allTeams.Find(r => r.Region == regionName.Trim() && r.Seed == monteCarloResult.Team.Seed);
-            }
-            var ttp = new TeamTournamentsPage(viewModel.TourneyYear, true)
-            {
-                BindingContext = new TeamTournamentsViewModel(viewModel.TourneyYear, regionName, region, viewModel.DataProvider)
+                Year = monteCarloResult.Team.Year,
+                Team = monteCarloResult.Team.Team,
+                TeamBirth = monteCarloResult.Team
             };
-
-            await this.Navigation.PushAsync(ttp);
+            await Navigation.PushAsync(new TeamBracketPage(tourneyYear));
         }
 
         private async void ToolbarItemHelp_Clicked(object sender, EventArgs e)
