@@ -347,7 +347,7 @@ namespace BracketMaster.Host
                     lines.Add(One(null, $"({picker.Title ?? picker.StyleId}: {selected})"));
                     break;
                 case CheckBox checkBox:
-                    lines.Add(One(null, checkBox.IsChecked ? "[x]" : "[ ]", () => checkBox.IsChecked = !checkBox.IsChecked));
+                    lines.Add(One(checkBox.IsChecked ? "[x]" : "[ ]", checkBox.IsChecked ? "[x]" : "[ ]", () => checkBox.IsChecked = !checkBox.IsChecked));
                     break;
                 case WebView webView:
                     if (webView.Source is UrlWebViewSource url)

@@ -36,6 +36,12 @@ namespace BracketMaster.Views
                 case MenuItemType.Sim:
                     page = new SimPage();
                     break;
+                case MenuItemType.Trends:
+                    page = new TrendsPage();
+                    break;
+                case MenuItemType.Performance:
+                    page = new PerformancePage();
+                    break;
                 case MenuItemType.Seeds:
                     page = new SeedsPage();
                     break;

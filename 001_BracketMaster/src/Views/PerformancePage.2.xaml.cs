@@ -1,10 +1,8 @@
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 using MarcTron.Plugin.Controls;
 
 namespace BracketMaster.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PerformancePage : SytelinContentPage
     {
         private StackLayout CollapsibleStack;
@@ -61,7 +59,7 @@ namespace BracketMaster.Views
 
             Resources = pageResources;
 
-            SetBinding(Page.TitleProperty, "Title");
+            this.SetBinding(Page.TitleProperty, "Title");
 
             ToolbarItem helpItem = new ToolbarItem { Text = "Help" };
             helpItem.IconImageSource = ImageSource.FromFile(isUwp ? "Images/ic_help_white_24.png" : "ic_help_white_24.png");
@@ -104,7 +102,7 @@ namespace BracketMaster.Views
             Label earlyYearLabel = new Label { Text = "Early Year", HorizontalTextAlignment = TextAlignment.Center };
             selectionGrid.Children.Add(earlyYearLabel, 0, 0);
 
-            Picker yearsEndPicker = new Picker();
+            Picker yearsEndPicker = new Picker { StyleId = "YearsEnd" };
             yearsEndPicker.SetBinding(Picker.ItemsSourceProperty, "YearsEnd");
             yearsEndPicker.SetBinding(Picker.SelectedIndexProperty, "SelectedYearEndIdx");
             yearsEndPicker.SelectedIndexChanged += YearsEnd_SelectedIndexChanged;
@@ -116,7 +114,7 @@ namespace BracketMaster.Views
             Label lateYearLabel = new Label { Text = "Late Year", HorizontalTextAlignment = TextAlignment.Center };
             selectionGrid.Children.Add(lateYearLabel, 1, 0);
 
-            Picker yearsStartPicker = new Picker();
+            Picker yearsStartPicker = new Picker { StyleId = "YearsStart" };
             yearsStartPicker.SetBinding(Picker.ItemsSourceProperty, "YearsStart");
             yearsStartPicker.SetBinding(Picker.SelectedIndexProperty, "SelectedYearStartIdx");
             yearsStartPicker.SelectedIndexChanged += YearsStart_SelectedIndexChanged;
@@ -188,31 +186,31 @@ namespace BracketMaster.Views
             headerGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = 10 });
             headerGrid.RowDefinitions.Add(new RowDefinition { Height = 22 });
 
-            SortRank = new Label { Text = "Rank", HorizontalOptions = LayoutOptions.Center };
+            SortRank = new Label { StyleId = "SortRank", Text = "Rank", HorizontalOptions = LayoutOptions.Center };
             TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
             tapGestureRecognizer.Tapped += OnSortTapped;
             SortRank.GestureRecognizers.Add(tapGestureRecognizer);
             headerGrid.Children.Add(SortRank, 0, 0);
 
-            EntityLabel = new Label { Text = "Team" };
+            EntityLabel = new Label { StyleId = "EntityLabel", Text = "Team" };
             TapGestureRecognizer tapGestureRecognizer0 = new TapGestureRecognizer();
             tapGestureRecognizer0.Tapped += OnSortTapped;
             EntityLabel.GestureRecognizers.Add(tapGestureRecognizer0);
             headerGrid.Children.Add(EntityLabel, 2, 0);
 
-            SortPtp = new Label { Text = "PTP©▼", HorizontalTextAlignment = TextAlignment.Center };
+            SortPtp = new Label { StyleId = "SortPtp", Text = "PTP©▼", HorizontalTextAlignment = TextAlignment.Center };
             TapGestureRecognizer tapGestureRecognizer1 = new TapGestureRecognizer();
             tapGestureRecognizer1.Tapped += OnSortTapped;
             SortPtp.GestureRecognizers.Add(tapGestureRecognizer1);
             headerGrid.Children.Add(SortPtp, 3, 0);
 
-            SortBerths = new Label { Text = BerthsLabel, HorizontalTextAlignment = TextAlignment.Center };
+            SortBerths = new Label { StyleId = "SortBerths", Text = BerthsLabel, HorizontalTextAlignment = TextAlignment.Center };
             TapGestureRecognizer tapGestureRecognizer2 = new TapGestureRecognizer();
             tapGestureRecognizer2.Tapped += OnSortTapped;
             SortBerths.GestureRecognizers.Add(tapGestureRecognizer2);
             headerGrid.Children.Add(SortBerths, 4, 0);
 
-            SortAvgSeed = new Label { Text = AvgSeedLabel, HorizontalTextAlignment = TextAlignment.Center };
+            SortAvgSeed = new Label { StyleId = "SortAvgSeed", Text = AvgSeedLabel, HorizontalTextAlignment = TextAlignment.Center };
             TapGestureRecognizer tapGestureRecognizer3 = new TapGestureRecognizer();
             tapGestureRecognizer3.Tapped += OnSortTapped;
             SortAvgSeed.GestureRecognizers.Add(tapGestureRecognizer3);
@@ -222,7 +220,7 @@ namespace BracketMaster.Views
 
             EvalListView = new ListView(ListViewCachingStrategy.RecycleElement) { HasUnevenRows = true };
             EvalListView.SetBinding(ListView.ItemsSourceProperty, "EntityEvaluation");
-            EvalListView.ItemTemplate = new DataTemplate(new EvalListItemTemplate { root = this }.LoadDataTemplate);
+            EvalListView.ItemTemplate = new DataTemplate(LoadEvaluationTemplate);
             listStack.Children.Add(EvalListView);
 
             scrollView.Content = listStack;

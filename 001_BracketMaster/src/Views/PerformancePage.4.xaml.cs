@@ -3,11 +3,9 @@ using BracketMaster.Models;
 using BracketMaster.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace BracketMaster.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PerformancePage : SytelinContentPage
     {
         /// <summary>

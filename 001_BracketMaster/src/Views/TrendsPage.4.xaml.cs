@@ -1,14 +1,14 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
-using Xamarin.Forms.Xaml;
 
 namespace BracketMaster.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class TrendsPage : SytelinContentPage
     {
         private sealed partial class dj
         {
+            internal TrendsPage root;
+
             /// <summary>
             /// Builds one row cell for the ranked trends list. A new cell and fresh tap recognizers
             /// are made on every call, so rows never share view instances.
