@@ -39,6 +39,12 @@ namespace BracketMaster.Views
                 case MenuItemType.MonteCarlo:
                     page = new MonteCarloPage();
                     break;
+                case MenuItemType.Trends:
+                    page = new TrendsPage();
+                    break;
+                case MenuItemType.Performance:
+                    page = new PerformancePage();
+                    break;
                 case MenuItemType.Seeds:
                     page = new SeedsPage();
                     break;
