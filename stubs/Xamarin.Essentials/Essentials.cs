@@ -21,7 +21,7 @@ namespace Xamarin.Essentials
     {
         public static Task OpenAsync(Uri uri)
         {
-            Console.WriteLine($"[opens {uri}]");
+            Console.WriteLine($"[opens {uri.OriginalString}]");
             return Task.CompletedTask;
         }
     }
