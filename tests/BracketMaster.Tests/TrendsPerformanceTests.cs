@@ -79,7 +79,7 @@ namespace BracketMaster.Tests
             Assert.Equal(new[] { "Kansas", "Kansas State", "Arkansas" }, rows.Select(r => r.Split("  ")[2].Trim('[', ']')));
             // Headers don't sort while a search is on.
             Assert.DoesNotContain("Final Fours▼", screen.Run("Final Fours"));
-            Assert.Equal(new[] { "• 0  []  [No Team Found]  0  0  0" }, Rows(screen.Run("Search=zzz")));
+            Assert.Equal(new[] { "• 0  [No Team Found]  0  0  0" }, Rows(screen.Run("Search=zzz")));
             Assert.Contains("[No Conference Found]", screen.Run("Conferences", "Search=zzz"));
         }
 
@@ -144,7 +144,7 @@ namespace BracketMaster.Tests
         {
             var screen = AppStart.Start();
             Assert.Equal(new[] { "• 3  [pac12.png]  [Pac-12]  +22  7  5.3" }, Rows(screen.Run("Performance", "Conferences", "Search=pac")));
-            Assert.Equal(new[] { "• 0  []  [No Conference Found]  0  0  0.0" }, Rows(screen.Run("Search=zzz")));
+            Assert.Equal(new[] { "• 0  [No Conference Found]  0  0  0.0" }, Rows(screen.Run("Search=zzz")));
         }
 
         [Fact]
