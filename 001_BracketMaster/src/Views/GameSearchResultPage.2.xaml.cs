@@ -8,11 +8,8 @@ using BracketMaster.Views.Helpers;
 
 namespace BracketMaster.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class GameSearchResultPage : SytelinContentPage
     {
-        private RootTournament mRootTourney;
-        private Tourney mTourney;
 		private int mNesting = 0;
 
         private Label SortTeamSeed;
@@ -28,12 +25,6 @@ namespace BracketMaster.Views
         private Label SortPointDiff1;
         private Label SortPointDiff2;
         private ListView listView;
-
-		public GameSearchResultPage(RootTournament rootTourney)
-        {
-            InitializeComponent();
-            mRootTourney = rootTourney;
-        }
 
         /// <summary>
         /// Builds the page in code. In the header grid, every row and column of size 1 holds a
@@ -163,7 +154,7 @@ namespace BracketMaster.Views
             };
             listView.SetBinding(ListView.ItemsSourceProperty, new Binding("Games"));
             listView.SetBinding(ListView.IsRefreshingProperty, new Binding("IsBusy", BindingMode.OneWay));
-            listView.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            listView.ItemTemplate = new DataTemplate(CreateGameResultCell);
             resultsLayout.Children.Add(listView);
 
             resultsLayout.Children.Add(new BoxView

@@ -4,14 +4,8 @@ using Xamarin.Forms.Xaml;
 
 namespace BracketMaster.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class GameSearchResultPage : SytelinContentPage
 	{
-		public GameSearchResultPage ()
-		{
-			InitializeComponent ();
-		}
-
 		private ViewCell CreateGameResultCell ()
 		{
 			var grid = new Grid

@@ -3,7 +3,6 @@ using BracketMaster.Models;
 using BracketMaster.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Plugin.MtAdmob;
 using static BracketMaster.ViewModels.GameSearchResultViewModel;
 
 namespace BracketMaster.Views
@@ -12,6 +11,10 @@ namespace BracketMaster.Views
     public partial class GameSearchResultPage : SytelinContentPage
     {
         readonly GameSearchResultViewModel ViewModel;
+        private readonly IAdvertInterstitial advertInterstitial = DependencyService.Get<IAdvertInterstitial>();
+
+        private static int pageAppearing = 0;
+        private static int showAdAfterViews = 3;
 
         public GameSearchResultPage(GameSearchResultViewModel viewModel)
         {

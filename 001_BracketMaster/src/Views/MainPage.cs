@@ -42,6 +42,9 @@ namespace BracketMaster.Views
                 case MenuItemType.Confs:
                     page = new ConferencesPage();
                     break;
+                case MenuItemType.GameSearch:
+                    page = new GameSearchPage();
+                    break;
                 case MenuItemType.Articles:
                     page = new ArticlesPage();
                     break;
