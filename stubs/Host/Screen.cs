@@ -70,10 +70,21 @@ namespace BracketMaster.Host
             screen.OnMainThread(() =>
             {
                 screen.App = new App(tourneyDbPath, picksDbPath);
+                // A phone's renderers enable each element they draw, which lets it be laid out.
+                EnablePlatform(screen.App);
+                screen.App.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
                 Application.Current.SendStart();
             });
             screen.Settle();
             return screen;
+        }
+
+        static void EnablePlatform(Element element)
+        {
+            if (element is VisualElement visual)
+                visual.IsPlatformEnabled = true;
+            foreach (Element child in ((IElementController)element).LogicalChildren)
+                EnablePlatform(child);
         }
 
         static void BuildDatabase(string path, string sqlFile)
@@ -356,6 +367,10 @@ namespace BracketMaster.Host
                         foreach (string htmlLine in HtmlText(html.Html))
                             lines.Add(One(null, htmlLine));
                     break;
+                case ImageButton imageButton:
+                    if (imageButton.Source is FileImageSource buttonFile)
+                        lines.Add(One(buttonFile.File, $"[{buttonFile.File}]", imageButton.SendClicked));
+                    break;
                 case Image image:
                     if (image.GestureRecognizers.Count > 0 && image.Source is FileImageSource file)
                         lines.Add(One(file.File, $"[{file.File}]"));
@@ -415,6 +430,10 @@ namespace BracketMaster.Host
             if (parts.Any(p => p.Count > 3))
                 return parts.SelectMany(p => p).ToList();
             var line = parts.SelectMany(p => p).SelectMany(l => l).ToList();
+            // A check box is tapped by the text before it on its line and its box: "Alabama [ ]".
+            for (int i = 1; i < line.Count; i++)
+                if (line[i].Text == null && line[i].Tap != null && line[i - 1].Text != null)
+                    line[i].Text = $"{line[i - 1].Text} {line[i].Shown}";
             return line.Count == 0 ? new List<List<Piece>>() : new List<List<Piece>> { line };
         }
 
