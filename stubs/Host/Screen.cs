@@ -165,22 +165,11 @@ namespace BracketMaster.Host
                 shownPage = top;
                 mainThread.Enqueue(() =>
                 {
-                    // As a renderer would, marks the page's elements drawn, so that layout runs.
-                    EnablePlatform(top);
-                    top.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
                     previous?.SendDisappearing();
                     top.SendAppearing();
                     top.Layout(new Rectangle(0, 0, Width, Height));
                 });
             }
-        }
-
-        static void EnablePlatform(Element element)
-        {
-            if (element is VisualElement visual)
-                visual.IsPlatformEnabled = true;
-            foreach (Element child in ((IElementController)element).LogicalChildren)
-                EnablePlatform(child);
         }
 
         /// <summary>
@@ -243,7 +232,8 @@ namespace BracketMaster.Host
             if (App.MainPage is FlyoutPage flyout && !flyout.IsPresented)
                 pieces.AddRange(Pieces(flyout.Flyout).Where(p => p.Tap != null));
             return pieces.FirstOrDefault(p => p.Text == text)
-                ?? pieces.FirstOrDefault(p => string.Equals(p.Text, text, StringComparison.OrdinalIgnoreCase));
+                ?? pieces.FirstOrDefault(p => string.Equals(p.Text, text, StringComparison.OrdinalIgnoreCase))
+                ?? pieces.FirstOrDefault(p => p.Shown == text);
         }
 
         string Type(string name, string value)
@@ -371,7 +361,7 @@ namespace BracketMaster.Host
                     lines.Add(One(null, $"({picker.Title ?? picker.StyleId}: {selected})"));
                     break;
                 case CheckBox checkBox:
-                    lines.Add(One(checkBox.IsChecked ? "[x]" : "[ ]", checkBox.IsChecked ? "[x]" : "[ ]", () => checkBox.IsChecked = !checkBox.IsChecked));
+                    lines.Add(One(null, checkBox.IsChecked ? "[x]" : "[ ]", () => checkBox.IsChecked = !checkBox.IsChecked));
                     break;
                 case WebView webView:
                     if (webView.Source is UrlWebViewSource url)
@@ -381,8 +371,8 @@ namespace BracketMaster.Host
                             lines.Add(One(null, htmlLine));
                     break;
                 case ImageButton imageButton:
-                    if (imageButton.Source is FileImageSource buttonFile)
-                        lines.Add(One(buttonFile.File, $"[{buttonFile.File}]", imageButton.SendClicked));
+                    if (imageButton.Source is FileImageSource imageButtonFile)
+                        lines.Add(One(imageButtonFile.File, $"[{imageButtonFile.File}]", imageButton.SendClicked));
                     break;
                 case Image image:
                     if (image.Source is FileImageSource file && !string.IsNullOrEmpty(file.File))

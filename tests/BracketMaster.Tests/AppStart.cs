@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using BracketMaster.Host;
 using Xunit;
 
@@ -15,6 +16,11 @@ namespace BracketMaster.Tests
     {
         public static readonly string DataFolder =
             Path.Combine(Path.GetTempPath(), "BracketMaster.Tests." + Environment.ProcessId);
+
+        // The test thread is a pool thread that pumps the app's main thread: with the pool's two
+        // threads, database calls that no IsBusy waits for come back after the Host has stopped
+        // waiting.
+        static AppStart() => ThreadPool.SetMinThreads(16, 16);
 
         public static Screen Start() => Screen.Start(DataFolder);
 

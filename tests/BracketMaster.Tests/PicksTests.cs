@@ -13,11 +13,6 @@ namespace BracketMaster.Tests
     {
         const string Left = "Arrow_Left_Black_32.png";
 
-        // The test thread is a pool thread that pumps the app's main thread, and the picks view
-        // model loads without IsBusy: with the pool's two threads its queries come back after the
-        // Host has stopped waiting.
-        static PicksTests() => ThreadPool.SetMinThreads(16, 16);
-
         static PicksViewModel ViewModel(Host.Screen screen) => (PicksViewModel)screen.TopPage.BindingContext;
 
         static List<Game> Games(PicksViewModel viewModel, int round) =>
