@@ -29,7 +29,11 @@ namespace BracketMaster.Host
             public Action Tap;
         }
 
-        readonly MainThread mainThread = new MainThread();
+        /// <summary>
+        /// One main thread for the process, as on a phone: Xamarin.Forms keeps static state (such
+        /// as a pending relayout) that only work posted to it clears.
+        /// </summary>
+        static readonly MainThread mainThread = new MainThread();
         Page shownPage;
 
         public App App { get; private set; }
@@ -47,8 +51,8 @@ namespace BracketMaster.Host
         public static Screen Start(string dataFolder = null)
         {
             var screen = new Screen();
-            screen.mainThread.ThreadId = Environment.CurrentManagedThreadId;
-            Device.PlatformServices = new PlatformServices(screen.mainThread);
+            mainThread.ThreadId = Environment.CurrentManagedThreadId;
+            Device.PlatformServices = new PlatformServices(mainThread);
             Device.Info = new PhoneDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, SystemResourcesProvider>();
