@@ -63,12 +63,8 @@ namespace BracketMaster.Host
                         quietSince = DateTime.UtcNow;
                         continue;
                     }
-                    // Database calls wait on the thread pool while it is short of threads; their
-                    // results come back to this queue, so queued pool work is waited for too.
-                    double quiet = (DateTime.UtcNow - quietSince).TotalMilliseconds;
-                    bool waiting = pendingTimers > 0 || (busy != null && busy())
-                        || (ThreadPool.PendingWorkItemCount > 0 && quiet < 5000);
-                    if (!waiting && quiet > 150)
+                    bool waiting = pendingTimers > 0 || (busy != null && busy());
+                    if (!waiting && (DateTime.UtcNow - quietSince).TotalMilliseconds > 150)
                         return;
                     Thread.Sleep(5);
                 }
