@@ -19,7 +19,7 @@ namespace BracketMaster.Views
         /// Opens the section for a MenuItemType value in a new navigation stack and closes the
         /// flyout.
         /// </summary>
-        public async Task NavigateFromMenu(int id)
+        public Task NavigateFromMenu(int id)
         {
             Page page = null;
             switch ((MenuItemType)id)
@@ -71,7 +71,7 @@ namespace BracketMaster.Views
             }
 
             IsPresented = false;
-            await Task.CompletedTask;
+            return Task.CompletedTask;
         }
     }
 }
