@@ -1,6 +1,7 @@
 using System.Linq;
 using BracketMaster.ViewModels;
 using BracketMaster.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BracketMaster.Tests
@@ -29,6 +30,28 @@ namespace BracketMaster.Tests
             screen.Run("back", "Full Bracket");
             Assert.IsType<BracketPage>(screen.TopPage);
             Assert.Equal("2023", screen.TopPage.Title);
+        }
+
+        [Fact]
+        public void AChampionOpenedAgainLeavesItsTeamHistoryTotalsAsTheyWere()
+        {
+            var screen = AppStart.Start();
+            string history = screen.Run("Years", "Kansas", "back", "Kansas", "Team History");
+            Assert.Contains("Championships:  1", history);
+            Assert.Contains("All-Time Tourney Record: 9-1", history);
+        }
+
+        [Fact]
+        public void ABracketTooSmallToDrawIsDrawnAgainWhenTheScreenGrows()
+        {
+            var screen = AppStart.Start();
+            screen.Run("Years", "2022");
+            var gameGrid = screen.TopPage.FindByName<BracketView>("bracketView").FindByName<Grid>("gameGrid");
+            screen.TopPage.Layout(new Rectangle(0, 0, 100, 100));
+            Assert.Single(gameGrid.RowDefinitions);
+            screen.TopPage.Layout(new Rectangle(0, 0, Host.Screen.Width, Host.Screen.Height));
+            Assert.Equal(2, gameGrid.RowDefinitions.Count);
+            Assert.Contains("[Arizona]  63", screen.Render());
         }
 
         [Fact]

@@ -1,7 +1,12 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using BracketMaster.Models;
+using BracketMaster.Services;
 using BracketMaster.ViewModels;
 using BracketMaster.Views;
+using SQLite;
+using Xamarin.Forms;
 using Xunit;
 
 namespace BracketMaster.Tests
@@ -42,6 +47,30 @@ namespace BracketMaster.Tests
             Assert.Contains("Championships:  1", history);
             Assert.Equal(new[] { 2023, 2022 }, viewModel.TeamBirths.Select(b => b.Year));
             Assert.Equal(2, viewModel.TeamBirths[0].TourneyAppearance);
+        }
+
+        [Fact]
+        public async Task TourneyResultsAreSavedIntoTheTourneyDatabase()
+        {
+            AppStart.Start();
+            var results = await BaseViewModel.Repository.GetTourneyResults(2023, 2022);
+            var histories = new Dictionary<int, EntityHistory<Team>>();
+            foreach (TourneyResult result in results.OrderBy(r => -r.TeamId))
+            {
+                if (!histories.ContainsKey(result.TeamId))
+                    histories[result.TeamId] = new EntityHistory<Team>(new Team { Id = result.TeamId });
+                histories[result.TeamId].TeamTourneyResults[result.Year] = result;
+            }
+
+            Assert.True(await BaseViewModel.Repository.SaveTourneyResults(histories));
+            using (var db = new SQLiteConnection(TourneyRepository.TourneyDbPath))
+            {
+                var saved = db.Table<TourneyResult>().OrderBy(r => r.Id).ToList();
+                Assert.Equal(results.Count, saved.Count);
+                int firstTeam = results.Min(r => r.TeamId);
+                Assert.Equal(firstTeam, saved[0].TeamId);
+                Assert.Equal(results.Where(r => r.TeamId == firstTeam).Max(r => r.Year), saved[0].Year);
+            }
         }
 
         [Fact]
@@ -90,6 +119,10 @@ namespace BracketMaster.Tests
             var versus = (SeedVersusViewModel)screen.TopPage.BindingContext;
             Assert.IsType<SeedVersusPage>(screen.TopPage);
             Assert.Equal(7, versus.Seed.Opponents[15].TeamStats.Wins);
+            // Both toggle buttons take the width of the longer caption, "Record by Round".
+            var toggle = screen.TopPage.FindByName<ToggleTwoLabels>("ToggleTwoLabels");
+            Assert.Equal(120, toggle.FindByName<Button>("onButton").WidthRequest);
+            Assert.Equal(120, toggle.FindByName<Button>("offButton").WidthRequest);
         }
     }
 }

@@ -1117,7 +1117,10 @@ namespace BracketMaster.Services
             bool retCode = false;
             try
             {
-                await TourneyConn.RunInTransactionAsync((transaction) =>
+                // TourneyConn is opened read-only, so the table is rewritten through a read/write
+                // connection of its own to the same database.
+                var tourneyWriteConn = new SQLiteAsyncConnection(TourneyDbPath, SQLiteOpenFlags.ReadWrite, true);
+                await tourneyWriteConn.RunInTransactionAsync((transaction) =>
                 {
                     transaction.DeleteAll<TourneyResult>();
                     int id = 1;
@@ -1130,6 +1133,7 @@ namespace BracketMaster.Services
                         }
                     }
                 });
+                await tourneyWriteConn.CloseAsync();
                 retCode = true;
             }
             catch (Exception ex)

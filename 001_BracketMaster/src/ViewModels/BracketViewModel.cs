@@ -1,6 +1,7 @@
 using BracketMaster.Models;
 using Fractions;
 using System;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -786,8 +787,8 @@ namespace BracketMaster.ViewModels
         /// <summary>
         /// Loads one year into the bracket. Rounds count down towards the final: round 1 is the
         /// single final game (R1G1), and round n holds up to 2^(n-1) games, capped at 32 slots for
-        /// rounds 6 and 7. Any failure is swallowed, and IsBusy is always cleared in the finally
-        /// block.
+        /// rounds 6 and 7. Any failure is written to the debug output, and IsBusy is always cleared
+        /// in the finally block.
         /// </summary>
         async Task ExecuteLoadBracketCommand()
         {
@@ -908,8 +909,9 @@ namespace BracketMaster.ViewModels
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {
@@ -920,8 +922,8 @@ namespace BracketMaster.ViewModels
         /// <summary>
         /// Walks every year from 2020 down to 1939. For each year it loads the bracket the same way
         /// as the load command, then checks that each winner appears in the right slot of the game
-        /// they advanced to. A mismatch throws, and the inner catch moves on to the next year, so
-        /// one bad year does not stop the rest.
+        /// they advanced to. A mismatch throws, and the inner catch writes it to the debug output
+        /// and moves on to the next year, so one bad year does not stop the rest.
         /// </summary>
         async Task CheckDataIntegrity()
         {
@@ -1088,8 +1090,8 @@ namespace BracketMaster.ViewModels
                             }
                         }
                     }
-                    catch (Exception)
-                    { }
+                    catch (Exception ex)
+                    { Debug.WriteLine(ex); }
                 }
             }
             catch (Exception)

@@ -1,5 +1,6 @@
 using BracketMaster.Models;
 using System;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -91,6 +92,7 @@ namespace BracketMaster.ViewModels
                 TeamsActive.Clear();
                 TeamsPrevious.Clear();
                 TeamGroups.Clear();
+                YearlyRecords.Clear();
 
                 foreach (var conference in await Repository.GetConferenceTeams(this.Conference))
                 {
@@ -115,8 +117,9 @@ namespace BracketMaster.ViewModels
                 Championships = Conference.Championships;
                 AllTimeRecord = $"All-Time Tourney Record: {Conference.Wins}-{Conference.Losses}";
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

@@ -1,6 +1,7 @@
 using BracketMaster.Services;
 using BracketMaster.Models;
 using System;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -56,6 +57,8 @@ namespace BracketMaster.ViewModels
                 ConfsDefunct = await Repository.GetConferences(false);
                 ListViewGroup<string, Conference> defunctgGroup = new ListViewGroup<string, Conference>("Defunct Conferences", ConfsDefunct);
                 ConfGroups.Add(activeGroup); ConfGroups.Add(defunctgGroup);
+                // A search already typed narrows the reloaded groups too.
+                FilterConferences(searchText);
 
                 // Featured conferences come only from the active list, in ConfsActive order rather
                 // than this order; an id matching a defunct conference or none is skipped.
@@ -65,8 +68,9 @@ namespace BracketMaster.ViewModels
                 ConfsTop.Add(topGroup);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

@@ -1,5 +1,6 @@
 using BracketMaster.Models;
 using System;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -260,8 +261,9 @@ namespace BracketMaster.ViewModels
                 // season, since the lists are newest first.
                 TourneyResults = await Repository.GetTourneyResults(YearsStart[selectedYearStartIdx], YearsEnd[selectedYearEndIdx]);
             }
-            catch(Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
         }
 

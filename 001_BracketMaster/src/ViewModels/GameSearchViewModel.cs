@@ -460,8 +460,8 @@ namespace BracketMaster.ViewModels
             gameSearch.RoundLate = selectedRoundLateIdx + 1;
 
             // An empty filter shows "Any" and a filter with no match shows only the no-team entry;
-            // both mean no team restriction.
-            if (SelectedTeamIdx >= 0 && (Teams[SelectedTeamIdx].Equals(QueryAnyValue) || Teams[SelectedTeamIdx].Equals(NoTeamFound)))
+            // both, like no selection yet, mean no team restriction.
+            if (SelectedTeamIdx < 0 || Teams[SelectedTeamIdx].Equals(QueryAnyValue) || Teams[SelectedTeamIdx].Equals(NoTeamFound))
             {
                 gameSearch.TeamName = gameSearch.anyQuery;
             }
@@ -472,7 +472,7 @@ namespace BracketMaster.ViewModels
 
             // Same rule as the team picker: "Any" or the no-team entry leaves the opponent
             // unrestricted.
-            if (SelectedOpponentIdx >= 0 && (Opponents[SelectedOpponentIdx].Equals(QueryAnyValue) || Opponents[SelectedOpponentIdx].Equals(NoTeamFound)))
+            if (SelectedOpponentIdx < 0 || Opponents[SelectedOpponentIdx].Equals(QueryAnyValue) || Opponents[SelectedOpponentIdx].Equals(NoTeamFound))
             {
                 gameSearch.OpponentName = gameSearch.anyQuery;
             }

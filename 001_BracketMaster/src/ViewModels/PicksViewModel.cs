@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -910,7 +911,7 @@ namespace BracketMaster.ViewModels
 				}
 			}
 			catch (Exception ex)
-			{ }
+			{ Debug.WriteLine(ex); }
 		}
 
 		public async Task CreateNewBracket()
@@ -1110,7 +1111,7 @@ namespace BracketMaster.ViewModels
 				SelectedDisplayMethod = 0;
 			}
 			catch (Exception ex)
-			{ }
+			{ Debug.WriteLine(ex); }
 		}
 
 		public async Task RefreshPickFiles()
@@ -1188,7 +1189,7 @@ namespace BracketMaster.ViewModels
 				}
 			}
 			catch (Exception ex)
-			{ }
+			{ Debug.WriteLine(ex); }
 		}
 
 		private async Task LoadPickFiles()
@@ -1207,7 +1208,7 @@ namespace BracketMaster.ViewModels
 				}
 			}
 			catch (Exception ex)
-			{ }
+			{ Debug.WriteLine(ex); }
 		}
 
 		public async Task LoadPickFilePicks()
@@ -1361,7 +1362,7 @@ namespace BracketMaster.ViewModels
 				SelectedDisplayMethod = 0;
 			}
 			catch (Exception ex)
-			{ }
+			{ Debug.WriteLine(ex); }
 		}
 
 		public async Task<bool> SavePicks()
@@ -1521,7 +1522,7 @@ namespace BracketMaster.ViewModels
 				{ ShowScore = true; }
 			}
 			catch (Exception ex)
-			{ }
+			{ Debug.WriteLine(ex); }
 		}
 
 		public async Task GamePickChanged(Game game)

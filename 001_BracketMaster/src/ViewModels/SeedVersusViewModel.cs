@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -85,8 +86,10 @@ namespace BracketMaster.ViewModels
 
                 await Repository.GetSeedStats(Seed);
 
-                // Appends without clearing, so running the command again on a loaded seed adds
-                // duplicate rows.
+                // Cleared first, so running the command again on a loaded seed does not add the
+                // rows twice.
+                Opponents.Clear();
+                RoundStats.Clear();
                 foreach (Seed.Opponent opp in Seed.Opponents)
                 {
                     Opponents.Add(opp);
@@ -99,8 +102,9 @@ namespace BracketMaster.ViewModels
 
                 TeamStats = Seed.TeamStats;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -141,8 +142,9 @@ namespace BracketMaster.ViewModels
 
                 AllTimeRecord = string.Format("All-Time Tourney Record: {0}-{1}", Team.TourneyWins, Team.TourneyLosses);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

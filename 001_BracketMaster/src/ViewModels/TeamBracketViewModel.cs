@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
@@ -89,8 +90,8 @@ namespace BracketMaster.ViewModels
 
             try
             {
-                // load TeamBirth here if needed
-                if (TourneyYear?.TeamBirth?.Team?.Name.Length == 0)
+                // load TeamBirth here if needed: the team's appearances have not been fetched yet
+                if (TourneyYear.Team.TeamBirths == null || TourneyYear.Team.TeamBirths.Count == 0)
                 {
                     await Repository.GetTeamBirths(TourneyYear.Team);
                 }
@@ -124,8 +125,9 @@ namespace BracketMaster.ViewModels
                     SeasonRecord = Games[0].Seed2.SeasonWins.ToString() + String.Format("-") + Games[0].Seed2.SeasonLosses.ToString();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

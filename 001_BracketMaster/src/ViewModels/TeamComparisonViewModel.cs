@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 
@@ -350,8 +351,9 @@ namespace BracketMaster.ViewModels
                 Seed1VsText = string.Format("#{0} vs #{1}:", Game.Seed1NumString, Game.Seed2NumString);
                 Seed2VsText = string.Format("#{0} vs #{1}:", Game.Seed2NumString, Game.Seed1NumString);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

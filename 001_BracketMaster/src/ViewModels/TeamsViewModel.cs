@@ -1,5 +1,6 @@
 using BracketMaster.Models;
 using System;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -52,15 +53,13 @@ namespace BracketMaster.ViewModels
             try
             {
                 // Both lists are cleared before the fetch, so if GetTeams throws, the exception is
-                // swallowed and the page shows empty lists.
+                // written to the debug output and the page shows empty lists.
                 Teams.Clear();
                 TopTeams.Clear();
                 AllTeams = await Repository.GetTeams();
 
-                foreach (Team team in AllTeams)
-                {
-                    Teams.Add(team);
-                }
+                // A search already typed narrows the reloaded list too.
+                FilterTeams(searchText);
 
                 // Teams enter TopTeams in the order of AllTeams, not the order of these ids; ids
                 // with no matching team are skipped.
@@ -70,8 +69,9 @@ namespace BracketMaster.ViewModels
                     TopTeams.Add(team);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

@@ -1,5 +1,6 @@
 using BracketMaster.Models;
 using System;
+using System.Diagnostics;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
@@ -76,8 +77,9 @@ namespace BracketMaster.ViewModels
                     TourneyYears.Add(tourneyYear);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Debug.WriteLine(ex);
             }
             finally
             {

@@ -93,7 +93,7 @@ namespace BracketMaster.Views
             else if (Device.RuntimePlatform == Device.iOS)
             {
                 string AppID = "YOUR_APP_STORE_ID";
-                url = "itms-apps://itunes.apple.com/WebObjects/MZStore.woa/wa/viewContentsUserReviews?id=" + AppID + "&amp;onlyLatestVersion=true&amp;pageNumber=0&amp;sortOrdering=1&amp;type=Purple+Software";
+                url = "itms-apps://itunes.apple.com/WebObjects/MZStore.woa/wa/viewContentsUserReviews?id=" + AppID + "&onlyLatestVersion=true&pageNumber=0&sortOrdering=1&type=Purple+Software";
                 await Launcher.OpenAsync(new System.Uri(url));
             }
             else if (Device.RuntimePlatform == Device.UWP)

@@ -798,8 +798,8 @@ namespace BracketMaster.Views
             // the new columns.
             layoutList.Clear();
 
-            // Remove All Rows
-            if (gameGrid.RowDefinitions.Count > 1)
+            // Remove All Rows, including the single row and column of the not-enough-area message
+            if (gameGrid.RowDefinitions.Count > 0)
             {
                 foreach (RowDefinition rowDef in gameGrid.RowDefinitions.Reverse())
                 {
@@ -886,14 +886,14 @@ namespace BracketMaster.Views
                 {
                     if(visibleGamesHorz > 1)
                     {
-                        FocalTeamGameIdx = topmostGameNum / (2 * (visibleGamesHorz - 1));
+                        FocalTeamGameIdx = topmostGameNum / (int)Math.Pow(2, visibleGamesHorz - 1);
                     }
                 }
                 else
                 {
                     if (visibleGamesHorz > 2)
                     {
-                        FocalTeamGameIdx = topmostGameNum / (2 * (visibleGamesHorz - 2));
+                        FocalTeamGameIdx = topmostGameNum / (int)Math.Pow(2, visibleGamesHorz - 2);
                     }
 
                 }

@@ -70,9 +70,9 @@ namespace BracketMaster.Views
 
         void OnPageSizeChanged(object sender, EventArgs args)
         {
-            // Captures the collapsible stack's laid-out height whenever the page resizes, so a
-            // later expand can restore it after HeightRequest was forced to 0.
-            this.StackHeight = CollapsibleStack.Height;
+            // Captures the collapsible stack's laid-out height whenever the page resizes while it
+            // is shown, so a later expand can restore it after HeightRequest was forced to 0.
+            if (ShowStack) this.StackHeight = CollapsibleStack.Height;
         }
 
 
@@ -154,9 +154,8 @@ namespace BracketMaster.Views
         private async void OpenTeamBracket(MonteCarloResult monteCarloResult)
         {
             Team team = monteCarloResult.Team.Team;
-            // Loads only when the list exists and is empty; if TeamBirths is null, the lifted
-            // comparison is false and nothing is loaded.
-            if (team != null && team.TeamBirths?.Count <= 0)
+            // Loads when the team's seasons are missing or empty.
+            if (team != null && (team.TeamBirths == null || team.TeamBirths.Count <= 0))
             {
                 await viewModel.LoadTeamBirth(monteCarloResult.Team.Team);
             }

@@ -12,35 +12,39 @@ namespace BracketMaster.Views
     {
         /// <summary>
         /// Each direction starts enabled, and the two-way binding lets a bound source see values
-        /// set on the view.
+        /// set on the view. A change by code or by a binding dims a disabled arrow to 0.5.
         /// </summary>
         public static readonly BindableProperty UpIsEnabledProperty = BindableProperty.Create(
             propertyName: "UpIsEnabled",
             returnType: typeof(bool),
             declaringType: typeof(MovementView),
             defaultValue: true,
-            defaultBindingMode: BindingMode.TwoWay);
+            defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((MovementView)bindable).upImage.Opacity = (bool)newValue ? 1.0 : 0.5);
 
         public static readonly BindableProperty DownIsEnabledProperty = BindableProperty.Create(
             propertyName: "DownIsEnabled",
             returnType: typeof(bool),
             declaringType: typeof(MovementView),
             defaultValue: true,
-            defaultBindingMode: BindingMode.TwoWay);
+            defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((MovementView)bindable).downImage.Opacity = (bool)newValue ? 1.0 : 0.5);
 
         public static readonly BindableProperty LeftIsEnabledProperty = BindableProperty.Create(
             propertyName: "LeftIsEnabled",
             returnType: typeof(bool),
             declaringType: typeof(MovementView),
             defaultValue: true,
-            defaultBindingMode: BindingMode.TwoWay);
+            defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((MovementView)bindable).leftImage.Opacity = (bool)newValue ? 1.0 : 0.5);
 
         public static readonly BindableProperty RightIsEnabledProperty = BindableProperty.Create(
             propertyName: "RightIsEnabled",
             returnType: typeof(bool),
             declaringType: typeof(MovementView),
             defaultValue: true,
-            defaultBindingMode: BindingMode.TwoWay);
+            defaultBindingMode: BindingMode.TwoWay,
+            propertyChanged: (bindable, oldValue, newValue) => ((MovementView)bindable).rightImage.Opacity = (bool)newValue ? 1.0 : 0.5);
 
         /// <summary>
         /// Raised with this view as sender and EventArgs.Empty, only for a tap on an enabled arrow.
@@ -58,13 +62,11 @@ namespace BracketMaster.Views
         public bool UpIsEnabled
         {
             get { return (bool)GetValue(UpIsEnabledProperty); }
-            // Enabled shows at opacity 1.0 and disabled at 0.5. FlashImage restores these same two
-            // values, so change both places together.
+            // Enabled shows at opacity 1.0 and disabled at 0.5 (set when the property changes).
+            // FlashImage restores these same two values, so change both places together.
             set
             {
                 SetValue(UpIsEnabledProperty, value);
-                if (value) upImage.Opacity = 1.0;
-                else upImage.Opacity = 0.5;
             }
         }
 
@@ -74,8 +76,6 @@ namespace BracketMaster.Views
             set
             {
                 SetValue(DownIsEnabledProperty, value);
-                if (value) downImage.Opacity = 1.0;
-                else downImage.Opacity = 0.5;
             }
         }
 
@@ -85,8 +85,6 @@ namespace BracketMaster.Views
             set
             {
                 SetValue(LeftIsEnabledProperty, value);
-                if (value) leftImage.Opacity = 1.0;
-                else leftImage.Opacity = 0.5;
             }
         }
 
@@ -96,8 +94,6 @@ namespace BracketMaster.Views
             set
             {
                 SetValue(RightIsEnabledProperty, value);
-                if (value) rightImage.Opacity = 1.0;
-                else rightImage.Opacity = 0.5;
             }
         }
 

@@ -70,7 +70,9 @@ namespace BracketMaster.Views
         
         private void OnPageSizeChanged(object sender, EventArgs args)
         {
-            StackHeight = CollapsibleStack.Height;
+            // A collapsed stack's height is not kept, so expanding restores the shown height.
+            if (ShowStack)
+                StackHeight = CollapsibleStack.Height;
         }
 
         private async void ToggleTwoLabels_Toggled(object sender, EventArgs e)

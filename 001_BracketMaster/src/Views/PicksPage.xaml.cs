@@ -85,12 +85,14 @@ namespace BracketMaster.Views
         void OnPageSizeChanged (object sender, EventArgs args)
         {
             PageHeight = this.Height;
-            StackHeight = CollapsibleStack.Height;
+            // A collapsed stack's height is not kept, so expanding restores the shown height.
+            if (ShowStack)
+                StackHeight = CollapsibleStack.Height;
 
             // The bracket gets whatever height is left once the controls stack, toggle button and
-            // divider are taken out. For example, page 640, stack 180, toggle 24 and line 1 leave
-            // 435.
-            BracketHeight = PageHeight - StackHeight - toggleButton.Height - dividingLine.Height;
+            // divider are taken out (only the toggle button while collapsed). For example, page
+            // 640, stack 180, toggle 24 and line 1 leave 435.
+            BracketHeight = ShowStack ? PageHeight - StackHeight - toggleButton.Height - dividingLine.Height : PageHeight - toggleButton.Height;
 
             // On iOS, 20 more is taken off the bracket height, so 435 becomes 415.
             if (Device.RuntimePlatform == "iOS")

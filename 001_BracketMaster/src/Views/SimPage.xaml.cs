@@ -79,10 +79,13 @@ namespace BracketMaster.Views
         private void OnPageSizeChanged(object sender, EventArgs args)
         {
             PageHeight = this.Height;
-            StackHeight = this.CollapsibleStack.Height;
-            // Bracket gets whatever height is left below the controls, toggle button and divider.
+            // A collapsed stack's height is not kept, so expanding restores the shown height.
+            if (ShowStack)
+                StackHeight = this.CollapsibleStack.Height;
+            // Bracket gets whatever height is left below the controls, toggle button and divider
+            // (only the toggle button while collapsed).
             // Example: page 700, stack 150, toggle 24, line 1 gives 525, or 505 on iOS.
-            BracketHeight = PageHeight - StackHeight - toggleButton.Height - dividingLine.Height;
+            BracketHeight = ShowStack ? PageHeight - StackHeight - toggleButton.Height - dividingLine.Height : PageHeight - toggleButton.Height;
             if (Device.RuntimePlatform == Device.iOS)
             {
                 // adjust for status bar

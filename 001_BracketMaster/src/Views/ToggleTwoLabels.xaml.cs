@@ -11,7 +11,7 @@ namespace BracketMaster.Views
     public ToggleTwoLabels()
     {
       InitializeComponent();
-      // Seeds both captions with empty strings, so each caption setter can read the other
+      // Seeds both captions with empty strings, so a caption change can read the other
       // caption's Length.
       SetValue (IsToggledProperty, true);
       SetValue (TextOnProperty, string.Empty);
@@ -91,37 +91,38 @@ namespace BracketMaster.Views
     public string TextOn
     {
       get { return (string) GetValue (TextOnProperty); }
-      set
-      {
-        // Sizes both buttons to the longer of the two captions, so they stay the same width.
-        double max_len = Math.Max (value.Length, ((string) GetValue (TextOffProperty)).Length);
-        SetButtonWidth (max_len);
-        SetValue (TextOnProperty, value);
-      }
+      set { SetValue (TextOnProperty, value); }
     }
 
     public string TextOff
     {
       get { return (string) GetValue (TextOffProperty); }
-      set 
-      {
-        double max_len = Math.Max (value.Length, ((string) GetValue (TextOnProperty)).Length);
-        SetButtonWidth (max_len);
-        SetValue (TextOffProperty, value);
-      }
+      set { SetValue (TextOffProperty, value); }
     }
 
     /// <summary>
-    /// TwoWay, so taps flow back to a bound source.
+    /// Sizes both buttons to the longer of the two captions, so they stay the same width.
+    /// </summary>
+    static void OnTextChanged (BindableObject bindable, object oldValue, object newValue)
+    {
+      var toggle = (ToggleTwoLabels) bindable;
+      double max_len = Math.Max (toggle.TextOn.Length, toggle.TextOff.Length);
+      toggle.SetButtonWidth (max_len);
+    }
+
+    /// <summary>
+    /// TwoWay, so taps flow back to a bound source. Any change, by code, XAML or a binding, updates
+    /// the buttons.
     /// </summary>
     public static readonly BindableProperty IsToggledProperty 
-      = BindableProperty.Create ("IsToggled", typeof (bool), typeof (ToggleTwoLabels), true, BindingMode.TwoWay);
+      = BindableProperty.Create ("IsToggled", typeof (bool), typeof (ToggleTwoLabels), true, BindingMode.TwoWay,
+          propertyChanged: (bindable, oldValue, newValue) => ((ToggleTwoLabels) bindable).SetButtonState ());
 
     public static readonly BindableProperty TextOnProperty 
-      = BindableProperty.Create ("TextOn", typeof (string), typeof (ToggleTwoLabels), string.Empty);
+      = BindableProperty.Create ("TextOn", typeof (string), typeof (ToggleTwoLabels), string.Empty, propertyChanged: OnTextChanged);
 
     public static readonly BindableProperty TextOffProperty 
-      = BindableProperty.Create ("TextOff", typeof (string), typeof (ToggleTwoLabels), string.Empty);
+      = BindableProperty.Create ("TextOff", typeof (string), typeof (ToggleTwoLabels), string.Empty, propertyChanged: OnTextChanged);
 
     static Color onColor = Color.DarkGreen;
     static Color offColor = Color.Black;

@@ -75,8 +75,9 @@ namespace BracketMaster.Views
         void OnPageSizeChanged(object sender, EventArgs args)
         {
             // This keeps the stack's measured height so that it can be restored after the area has
-            // been collapsed.
-            StackHeight = CollapsibleStack.Height;
+            // been collapsed; a collapsed stack's height is not kept.
+            if (ShowStack)
+                StackHeight = CollapsibleStack.Height;
         }
 
         private async void ToggleTwoLabels_Toggled(object sender, EventArgs e)
