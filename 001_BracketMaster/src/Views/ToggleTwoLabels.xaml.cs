@@ -25,8 +25,8 @@ namespace BracketMaster.Views
       if (!(bool)GetValue (IsToggledProperty))
       {
         SetValue (IsToggledProperty, true);
-        SetButtonState ();
-        // Raised after the state and the visuals are updated, so handlers see the new IsToggled.
+        // Raised after the state and, through its change handler, the visuals are updated, so
+        // handlers see the new IsToggled.
         Toggled?.Invoke (this, EventArgs.Empty);
       }
     }
@@ -36,7 +36,6 @@ namespace BracketMaster.Views
       if ((bool)GetValue (IsToggledProperty))
       {
         SetValue (IsToggledProperty, false);
-        SetButtonState ();
         Toggled?.Invoke (this, EventArgs.Empty);
       }
     }
