@@ -27,9 +27,9 @@ namespace BracketMaster.Tests
         public void EveryHelpPageTheCodeOpensShips()
         {
             string dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "001_BracketMaster")))
+            while (!Directory.Exists(Path.Combine(dir, "BracketMaster")))
                 dir = Path.GetDirectoryName(dir);
-            var names = Directory.GetFiles(Path.Combine(dir, "001_BracketMaster", "src"), "*.cs", SearchOption.AllDirectories)
+            var names = Directory.GetFiles(Path.Combine(dir, "BracketMaster"), "*.cs", SearchOption.AllDirectories)
                 .SelectMany(f => Regex.Matches(File.ReadAllText(f), "\"(Help\\w*\\.html)\"").Select(m => m.Groups[1].Value))
                 .Distinct().ToList();
             var shipped = typeof(App).Assembly.GetManifestResourceNames();
