@@ -9,15 +9,15 @@ namespace BracketMaster.Services
         public string GetVersion()
         {
             VersionTracking.Track();
-            string version2 = VersionTracking.CurrentVersion;
+            string version = VersionTracking.CurrentVersion;
 
-            int countDecimals = version2.Where(ch => ch == '.').Count();
+            int countDecimals = version.Where(ch => ch == '.').Count();
             if (countDecimals > 2)
             {
-                version2 = version2.Substring(0, version2.LastIndexOf("."));
+                version = version.Substring(0, version.LastIndexOf("."));
             }
 
-            return version2;
+            return version;
         }
     }
 }

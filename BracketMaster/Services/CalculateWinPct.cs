@@ -125,10 +125,10 @@ namespace BracketMaster.Services
             double dlon = lon2 - lon1;
             double dlat = lat2 - lat1;
 
-            double d = Math.Sin(dlat / 2);
-            double e = Math.Sin(dlon / 2);
+            double sinHalfDlat = Math.Sin(dlat / 2);
+            double sinHalfDlon = Math.Sin(dlon / 2);
 
-            double a = d * d + Math.Cos(lat1) * Math.Cos(lat2) * e * e;
+            double a = sinHalfDlat * sinHalfDlat + Math.Cos(lat1) * Math.Cos(lat2) * sinHalfDlon * sinHalfDlon;
 
             // 7917.512 is the earth's diameter in miles, that is 2 × radius, so the result is in
             // miles.
@@ -137,8 +137,7 @@ namespace BracketMaster.Services
 
         static double toRadians(double angle)
         {
-            const double pi = 3.141592653589793;
-            return (angle * pi) / 180.0;
+            return (angle * Math.PI) / 180.0;
         }
     }
 }

@@ -94,13 +94,13 @@ namespace BracketMaster.ViewModels
                 TeamGroups.Clear();
                 YearlyRecords.Clear();
 
-                foreach (var conference in await Repository.GetConferenceTeams(this.Conference))
+                foreach (var team in await Repository.GetConferenceTeams(this.Conference))
                 {
-                    TeamsActive.Add(conference);
+                    TeamsActive.Add(team);
                 }
 
-                foreach (var conference in Conference.TeamsPrevious)
-                    TeamsPrevious.Add(conference);
+                foreach (var team in Conference.TeamsPrevious)
+                    TeamsPrevious.Add(team);
 
                 ListViewGroup<string, Team> active = new ListViewGroup<string, Team>("Current Teams", TeamsActive);
                 ListViewGroup<string, Team> previous = new ListViewGroup<string, Team>("Previous Teams", TeamsPrevious);

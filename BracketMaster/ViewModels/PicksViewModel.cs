@@ -1163,8 +1163,8 @@ namespace BracketMaster.ViewModels
 								PickFiles.Clear();
 								PickFileNames.Clear();
 								PickFiles = allPickFiles;
-								foreach (var ppfinn in PickFiles)
-									PickFileNames.Add(ppfinn.Name);
+								foreach (var pickFile in PickFiles)
+									PickFileNames.Add(pickFile.Name);
 
 								// A zero UpdateTime makes the next LoadPickFilePicks see a
 								// mismatch and reload.
@@ -1582,19 +1582,19 @@ namespace BracketMaster.ViewModels
 			bool bContinue = true;
 			while (bContinue && round > 1)
 			{
-				int gameCircle = 0;
+				int topBottomIdx = 0;
 				int gidx = 0;
 				if (round == 7)
 				{
 					gidx = gameIdx;
-					gameCircle = 1;
+					topBottomIdx = 1;
 				}
 				else
 				{
 					// The two games gameIdx*2 and gameIdx*2+1 feed next-round game gameIdx/2. The
 					// remainder gives the slot: 0 fills Seed1 and 1 fills Seed2. Round 7 (opening)
 					// games keep their index and always feed Seed2.
-					gidx = Math.DivRem(gameIdx, 2, out gameCircle);
+					gidx = Math.DivRem(gameIdx, 2, out topBottomIdx);
 				}
 
 				// Pre-decrementing round moves one step toward the championship; round 1 is the
@@ -1619,7 +1619,7 @@ namespace BracketMaster.ViewModels
 
 				if (thisPick.Game.Seed1Won)
 				{
-					if (gameCircle == 0)
+					if (topBottomIdx == 0)
 					{
 						// If the downstream game had picked the team in this slot, the change must
 						// keep propagating. If it had picked the other slot, the walk stops after
@@ -1671,7 +1671,7 @@ namespace BracketMaster.ViewModels
 				}
 				else
 				{
-					if (gameCircle == 0)
+					if (topBottomIdx == 0)
 					{
 						if (pick.Game.Seed1Score <= pick.Game.Seed2Score)
 							bContinue = false;
@@ -2172,8 +2172,8 @@ namespace BracketMaster.ViewModels
 				seed1Rank = (int)pick.Game.Seed1.GetType().GetProperty(ratingPropertyName + "Rank").GetValue(pick.Game.Seed1);
 				seed2Rank = (int)pick.Game.Seed2.GetType().GetProperty(ratingPropertyName + "Rank").GetValue(pick.Game.Seed2);
 
-				team1DisplayDetail = string.Format($" {seed1Rating:F2}: #{seed1Rank}");
-				team2DisplayDetail = string.Format($" {seed2Rating:F2}: #{seed2Rank}");
+				team1DisplayDetail = $" {seed1Rating:F2}: #{seed1Rank}";
+				team2DisplayDetail = $" {seed2Rating:F2}: #{seed2Rank}";
 			}
 
 			if (bTeam1)

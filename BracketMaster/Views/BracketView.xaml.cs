@@ -379,17 +379,17 @@ namespace BracketMaster.Views
                     BoxView champLabelBuffer = new BoxView() {HeightRequest = bufferHeight, VerticalOptions = LayoutOptions.Start};
                     gameListLayout.Children.Insert(counter++, champLabelBuffer);
 
-                    var pickcntrl = string.Empty;
+                    var championText = string.Empty;
                     if (ShowPickCntrl)
-                        pickcntrl = "Your Champion";
+                        championText = "Your Champion";
                     else
-                        pickcntrl = "National Champion";
+                        championText = "National Champion";
                     Label championLabel = new Label
                     {
                         FontSize = 16,
                         HorizontalOptions = LayoutOptions.Center,
                         VerticalOptions = LayoutOptions.Start,
-                        Text = pickcntrl,
+                        Text = championText,
                         TextColor = Color.Black,
                         LineBreakMode = LineBreakMode.TailTruncation
 
@@ -418,21 +418,20 @@ namespace BracketMaster.Views
             BoxView boxView = new BoxView() {HeightRequest = bufferHeight,VerticalOptions = LayoutOptions.Start};
             gameListLayout.Children.Insert(counter++, boxView);
 
-            // This local hides the field of the same name; here it is the bracket height handed to
-            // every game in this column.
-            double pageHeight = (double)bracketHeight;
+            // The bracket height handed to every game in this column.
+            double gameBracketHeight = bracketHeight;
             int gameNum = topGameNum;
 
-            #region Calc PageHeight & GameNum for Opening Round opt
+            #region Calc GameBracketHeight & GameNum for Opening Round opt
             if(openingRoundPartial)
             {
                 if (leftRoundNum == maxRoundNum && roundNum == maxRoundNum )
                 {
-                    pageHeight = (double)bracketNormTeamHeight;
+                    gameBracketHeight = bracketNormTeamHeight;
                 }
                 else if (leftRoundNum == maxRoundNum && roundNum == maxRoundNum-1)
                 {
-                    pageHeight = (double)bracketHeight;
+                    gameBracketHeight = bracketHeight;
                 }
                 else if (leftRoundNum == maxRoundNum)
                 {                    
@@ -440,20 +439,20 @@ namespace BracketMaster.Views
                     // brackets and 4 per gap between rows. Example: d = 1, team 24, bracket 40
                     // gives 48 + 40 + 4 = 92. Next to a partial opening round, d is counted one
                     // less.
-                    pageHeight = bracketNormTeamHeight * Math.Pow(2, leftRoundNum - roundNum - 1) + bracketHeight * Math.Pow(2, leftRoundNum - roundNum - 2) + ((Math.Pow(2, leftRoundNum-roundNum-1) -1.0) * 4);
+                    gameBracketHeight = bracketNormTeamHeight * Math.Pow(2, leftRoundNum - roundNum - 1) + bracketHeight * Math.Pow(2, leftRoundNum - roundNum - 2) + ((Math.Pow(2, leftRoundNum-roundNum-1) -1.0) * 4);
                     if (topGameNum > 1)
                         gameNum = (topGameNum / (int)Math.Pow(2, leftRoundNum - roundNum - 1)) + 1;
                 }
                 else if (leftRoundNum - roundNum > 0)
                 {                    
-                    pageHeight = bracketNormTeamHeight * Math.Pow(2, leftRoundNum - roundNum) + bracketHeight * Math.Pow(2, leftRoundNum - roundNum - 1) + ((Math.Pow(2, leftRoundNum - roundNum) - 1.0) * 4);
+                    gameBracketHeight = bracketNormTeamHeight * Math.Pow(2, leftRoundNum - roundNum) + bracketHeight * Math.Pow(2, leftRoundNum - roundNum - 1) + ((Math.Pow(2, leftRoundNum - roundNum) - 1.0) * 4);
                     if (topGameNum > 1)
                         gameNum = (topGameNum / (int)Math.Pow(2, leftRoundNum - roundNum)) + 1;
                 }
             }
             else if (leftRoundNum - roundNum > 0)
             {
-                pageHeight = bracketNormTeamHeight * Math.Pow(2, leftRoundNum - roundNum) + bracketHeight * Math.Pow(2, leftRoundNum - roundNum - 1) + ((Math.Pow(2, leftRoundNum - roundNum) - 1.0) * 4);
+                gameBracketHeight = bracketNormTeamHeight * Math.Pow(2, leftRoundNum - roundNum) + bracketHeight * Math.Pow(2, leftRoundNum - roundNum - 1) + ((Math.Pow(2, leftRoundNum - roundNum) - 1.0) * 4);
                 if (topGameNum > 1)
                     gameNum = (topGameNum / (int)Math.Pow(2, leftRoundNum - roundNum)) + 1;
             }
@@ -494,13 +493,13 @@ namespace BracketMaster.Views
                             if (roundNum == maxRoundNum)
                                 vertLineHeight = bracketHeight - bracketNormTeamHeight;
                             else if (leftRoundNum - roundNum - 1 > 0)
-                                vertLineHeight = pageHeight - (bracketNormTeamHeight*2) + (leftRoundNum - roundNum - 1) * 0.5 * 4;
+                                vertLineHeight = gameBracketHeight - (bracketNormTeamHeight*2) + (leftRoundNum - roundNum - 1) * 0.5 * 4;
                         }
                         else if(leftRoundNum - roundNum > 0)
-                            vertLineHeight = pageHeight - (bracketNormTeamHeight * 2) + (leftRoundNum - roundNum - 1) * 0.5 * 4;
+                            vertLineHeight = gameBracketHeight - (bracketNormTeamHeight * 2) + (leftRoundNum - roundNum - 1) * 0.5 * 4;
                     }
                     else if (leftRoundNum - roundNum > 0)
-                        vertLineHeight = pageHeight - (bracketNormTeamHeight * 2) + (leftRoundNum - roundNum - 1) * 0.5 * 4;
+                        vertLineHeight = gameBracketHeight - (bracketNormTeamHeight * 2) + (leftRoundNum - roundNum - 1) * 0.5 * 4;
 
                     if (vertLineHeight > 0)
                     {
@@ -513,7 +512,7 @@ namespace BracketMaster.Views
                 {
                     GamePickView gameView = new GamePickView
                     {
-                        BracketHeight = (double)pageHeight,
+                        BracketHeight = gameBracketHeight,
                         TeamNameWidth = teamNameWidth,
                         VerticalOptions = LayoutOptions.Start
                     };
@@ -535,7 +534,7 @@ namespace BracketMaster.Views
                 {
                     GameView gameView = new GameView
                     {
-                        BracketHeight = (double)pageHeight,
+                        BracketHeight = gameBracketHeight,
                         TeamNameWidth = teamNameWidth,
                         VerticalOptions = LayoutOptions.Start
                     };
@@ -553,7 +552,7 @@ namespace BracketMaster.Views
 
             // This holds only for the last round RefreshGrid fills, the rightmost column, which
             // holds the movement control. Each button is enabled only when its handler would move.
-            if(leftRoundNum - visibleGamesHorz == roundNum - 1)  // If this is the left most round, place control buttons for movement
+            if(leftRoundNum - visibleGamesHorz == roundNum - 1)  // If this is the rightmost round, place control buttons for movement
             {
                 // Right Button
                 if (leftRoundNum <= visibleGamesHorz)
@@ -649,7 +648,7 @@ namespace BracketMaster.Views
         /// number. Example with a team height of 24 and a bracket of 40: 0 gives only the champion
         /// space, 1 gives 22, 2 gives 24 + 40 + 4 = 68, plus any champion space.
         /// </summary>
-        private double CalcBufferHeightForRound(int roundNum)
+        private double CalcBufferHeightForRound(int columnOffset)
         {            
             double bufferHeight = 0;
             double champLabel = 0;
@@ -669,12 +668,12 @@ namespace BracketMaster.Views
                 }
             }
              
-            if (roundNum == 0)
+            if (columnOffset == 0)
                 bufferHeight = champLabel;
-            else if (roundNum == 1)
+            else if (columnOffset == 1)
                 bufferHeight = (Math.Truncate(bracketHeight * 0.5 + 2.0 + champLabel));
-            else if (roundNum > 1)                
-                bufferHeight = Math.Truncate((Math.Pow(2, roundNum - 1) - 1.0) * bracketNormTeamHeight + Math.Pow(2, roundNum - 2) * bracketHeight + bracketLineWidth + champLabel);
+            else if (columnOffset > 1)                
+                bufferHeight = Math.Truncate((Math.Pow(2, columnOffset - 1) - 1.0) * bracketNormTeamHeight + Math.Pow(2, columnOffset - 2) * bracketHeight + bracketLineWidth + champLabel);
 
             return bufferHeight;
         }

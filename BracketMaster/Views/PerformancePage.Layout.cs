@@ -187,33 +187,33 @@ namespace BracketMaster.Views
             headerGrid.RowDefinitions.Add(new RowDefinition { Height = 22 });
 
             SortRank = new Label { StyleId = "SortRank", Text = "Rank", HorizontalOptions = LayoutOptions.Center };
-            TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
-            tapGestureRecognizer.Tapped += OnSortTapped;
-            SortRank.GestureRecognizers.Add(tapGestureRecognizer);
+            TapGestureRecognizer rankTap = new TapGestureRecognizer();
+            rankTap.Tapped += OnSortTapped;
+            SortRank.GestureRecognizers.Add(rankTap);
             headerGrid.Children.Add(SortRank, 0, 0);
 
             EntityLabel = new Label { StyleId = "EntityLabel", Text = "Team" };
-            TapGestureRecognizer tapGestureRecognizer0 = new TapGestureRecognizer();
-            tapGestureRecognizer0.Tapped += OnSortTapped;
-            EntityLabel.GestureRecognizers.Add(tapGestureRecognizer0);
+            TapGestureRecognizer entityTap = new TapGestureRecognizer();
+            entityTap.Tapped += OnSortTapped;
+            EntityLabel.GestureRecognizers.Add(entityTap);
             headerGrid.Children.Add(EntityLabel, 2, 0);
 
             SortPtp = new Label { StyleId = "SortPtp", Text = "PTP©▼", HorizontalTextAlignment = TextAlignment.Center };
-            TapGestureRecognizer tapGestureRecognizer1 = new TapGestureRecognizer();
-            tapGestureRecognizer1.Tapped += OnSortTapped;
-            SortPtp.GestureRecognizers.Add(tapGestureRecognizer1);
+            TapGestureRecognizer ptpTap = new TapGestureRecognizer();
+            ptpTap.Tapped += OnSortTapped;
+            SortPtp.GestureRecognizers.Add(ptpTap);
             headerGrid.Children.Add(SortPtp, 3, 0);
 
             SortBerths = new Label { StyleId = "SortBerths", Text = BerthsLabel, HorizontalTextAlignment = TextAlignment.Center };
-            TapGestureRecognizer tapGestureRecognizer2 = new TapGestureRecognizer();
-            tapGestureRecognizer2.Tapped += OnSortTapped;
-            SortBerths.GestureRecognizers.Add(tapGestureRecognizer2);
+            TapGestureRecognizer berthsTap = new TapGestureRecognizer();
+            berthsTap.Tapped += OnSortTapped;
+            SortBerths.GestureRecognizers.Add(berthsTap);
             headerGrid.Children.Add(SortBerths, 4, 0);
 
             SortAvgSeed = new Label { StyleId = "SortAvgSeed", Text = AvgSeedLabel, HorizontalTextAlignment = TextAlignment.Center };
-            TapGestureRecognizer tapGestureRecognizer3 = new TapGestureRecognizer();
-            tapGestureRecognizer3.Tapped += OnSortTapped;
-            SortAvgSeed.GestureRecognizers.Add(tapGestureRecognizer3);
+            TapGestureRecognizer avgSeedTap = new TapGestureRecognizer();
+            avgSeedTap.Tapped += OnSortTapped;
+            SortAvgSeed.GestureRecognizers.Add(avgSeedTap);
             headerGrid.Children.Add(SortAvgSeed, 5, 0);
 
             listStack.Children.Add(headerGrid);

@@ -54,9 +54,9 @@ namespace BracketMaster.Views
             {
                 // Reads only the first setter of the shared AdvertVisibility style; if that setter
                 // is not IsVisible, the advert is skipped.
-                var showAds = ((Style)Application.Current.Resources["AdvertVisibility"]).Setters[0];
-                if (showAds.Property.PropertyName.Equals("IsVisible")
-                    && (bool)showAds.Value)
+                var adVisibilitySetter = ((Style)Application.Current.Resources["AdvertVisibility"]).Setters[0];
+                if (adVisibilitySetter.Property.PropertyName.Equals("IsVisible")
+                    && (bool)adVisibilitySetter.Value)
                 {
                     advertInterstitial.Show();
                 }

@@ -31,11 +31,11 @@ namespace BracketMaster.Views
                 return;
 
             // Navigate to the selected season's bracket
-            TourneyYear tb = new TourneyYear();
-            tb.TeamBirth = birth;
-            tb.Team = birth.Team;
-            tb.Year = birth.Year;
-            await Navigation.PushAsync(new TeamBracketPage(tb));
+            TourneyYear tourneyYear = new TourneyYear();
+            tourneyYear.TeamBirth = birth;
+            tourneyYear.Team = birth.Team;
+            tourneyYear.Year = birth.Year;
+            await Navigation.PushAsync(new TeamBracketPage(tourneyYear));
 
             // Required for Xamarin/Android forms bug
             TeamBirthsListView.SelectedItem = null;

@@ -252,7 +252,7 @@ namespace BracketMaster.Views
 
             ListView entityListView = new ListView(ListViewCachingStrategy.RecycleElement) { HasUnevenRows = true };
             entityListView.SetBinding(ListView.ItemsSourceProperty, "EntityEvaluation");
-            entityListView.ItemTemplate = new DataTemplate(new dj { root = this }.LoadDataTemplate);
+            entityListView.ItemTemplate = new DataTemplate(new RowCellBuilder { root = this }.LoadDataTemplate);
 
             StackLayout scrollStack = new StackLayout
             {

@@ -5,7 +5,7 @@ namespace BracketMaster.Views
 {
     public partial class TrendsPage : SytelinContentPage
     {
-        private sealed partial class dj
+        private sealed partial class RowCellBuilder
         {
             internal TrendsPage root;
 
@@ -150,15 +150,15 @@ namespace BracketMaster.Views
                     }
                 };
 
-                var temp = new ViewCell();
+                var cell = new ViewCell();
                 {
                     // Each cell gets its own name scope, so names resolved inside one row never
                     // collide with another row's or with the page's.
-                    NameScope.SetNameScope(temp, new NameScope());
-                    temp.View = view;
+                    NameScope.SetNameScope(cell, new NameScope());
+                    cell.View = view;
                 }
 
-                return temp;
+                return cell;
             }
         }
     }
