@@ -700,7 +700,7 @@ namespace BracketMaster.Services
                         pick.Game.Seed2Num = pick.Seed2Num;
                         pick.Game.Seed1Score = pick.Seed1Score;
                         pick.Game.Seed2Score = pick.Seed2Score;
-                        pick.Game.Seed1Won = pick.Seed1Score > pick.Seed2Score ? true : false;
+                        pick.Game.Seed1Won = pick.Seed1Score > pick.Seed2Score;
                         // A non-zero alternate team id marks a slot that is filled by a round-7
                         // winner.
                         pick.Game.Seed1IsRound7Winner = pick.Seed1_Alt_TeamId != 0;

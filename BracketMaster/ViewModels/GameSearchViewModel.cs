@@ -756,7 +756,7 @@ namespace BracketMaster.ViewModels
             }
 
             // if opp seeding input is used, prioritize that way
-            if ((int)gameSearch.DifferentialPriority < 3)
+            if (gameSearch.DifferentialPriority < GameSearch.PointDifferentialPriority.PriorityByOppSeed)
             {
                 if (gameSearch.OppSeedWorst < 16 || gameSearch.OppSeedBetter > 0)
                 {
@@ -771,7 +771,7 @@ namespace BracketMaster.ViewModels
             }
 
             // if opp conference input is used, prioritize that way
-            if ((int)gameSearch.DifferentialPriority <= 3)
+            if (gameSearch.DifferentialPriority <= GameSearch.PointDifferentialPriority.PriorityByOppSeed)
             {
                 if (!gameSearch.OppConfName.Equals(gameSearch.anyQuery))
                 {
@@ -786,7 +786,7 @@ namespace BracketMaster.ViewModels
             }
 
             // if opp team input is used, prioritize that way
-            if ((int)gameSearch.DifferentialPriority <= 4)
+            if (gameSearch.DifferentialPriority <= GameSearch.PointDifferentialPriority.PriorityByOppConference)
             {
                 if (!gameSearch.OpponentName.Equals(gameSearch.anyQuery))
                 {

@@ -121,7 +121,7 @@ public async Task<bool> Simulate()
     int simProgressInterval = SimTotalOptions[SelectedSimTotal] / 20;
     // simCount is zero-based, so the first step fires after a full interval of sims has finished.
     int simProgressCurrent = simProgressInterval - 1;
-    double delayTicks = (double)simProgressInterval / 1.4;
+    double delayTicks = simProgressInterval / 1.4;
 
     for (int simCount = 0; simCount < SimTotalOptions[SelectedSimTotal]; simCount++)
     {
@@ -361,7 +361,6 @@ public async Task<bool> Simulate()
                 {
                     double percentage = (double)result.TourneyWins / (double)total;
                     int odds = ((int)System.Math.Round((((100 / percentage) - 100) / 5), 0)) * 5;
-                    Fraction fractionOdds = Fraction.FromDoubleRounded(System.Math.Round(((1 / percentage) - 1), 1));
                     result.Odds = $"+{odds}";
                 }
             }

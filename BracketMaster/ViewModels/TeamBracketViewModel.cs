@@ -60,7 +60,7 @@ namespace BracketMaster.ViewModels
             seasonRecord = string.Empty;
             ratingMetricAvailable = new RatingMetricAvailable();
 
-            Title = tourneyYear.Year + String.Format(" ") + tourneyYear.Team.Name;
+            Title = tourneyYear.Year + " " + tourneyYear.Team.Name;
             TourneyYear = tourneyYear;
             // Sets which rating metrics have data for this year so the page can hide the others.
             this.RatingMetricAvailable = BracketInfo.RatingMetricAvailability(TourneyYear.Year);
@@ -118,11 +118,11 @@ namespace BracketMaster.ViewModels
                 // whichever seed has its id, e.g. 25-8.
                 if (Games.Count > 0 && Games[0]?.Seed1Id == TourneyYear.TeamBirth.Id)
                 {
-                    SeasonRecord = Games[0].Seed1.SeasonWins.ToString() + String.Format("-") + Games[0].Seed1.SeasonLosses.ToString();
+                    SeasonRecord = Games[0].Seed1.SeasonWins.ToString() + "-" + Games[0].Seed1.SeasonLosses.ToString();
                 }
                 else if (Games.Count > 0 && Games[0]?.Seed2Id == TourneyYear.TeamBirth.Id)
                 {
-                    SeasonRecord = Games[0].Seed2.SeasonWins.ToString() + String.Format("-") + Games[0].Seed2.SeasonLosses.ToString();
+                    SeasonRecord = Games[0].Seed2.SeasonWins.ToString() + "-" + Games[0].Seed2.SeasonLosses.ToString();
                 }
             }
             catch (Exception ex)

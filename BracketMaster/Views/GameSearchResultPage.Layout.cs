@@ -10,8 +10,6 @@ namespace BracketMaster.Views
 {
     public partial class GameSearchResultPage : SytelinContentPage
     {
-		private int mNesting = 0;
-
         private Label SortTeamSeed;
         private Label SortTeam;
         private Label SortTeamPoints;

@@ -84,7 +84,7 @@ namespace BracketMaster.Views
 
         private async void Year_SelectedIndexChanged(object sender, EventArgs e)
         {
-            var selYear = (int)viewModel.Years[viewModel.SelectedYearIdx];
+            var selYear = viewModel.Years[viewModel.SelectedYearIdx];
             // The picker can fire without a real change; re-initializing only on a different year
             // avoids rebuilding the same tourney.
             if (selYear != viewModel.TourneyYear.Year)

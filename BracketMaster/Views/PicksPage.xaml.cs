@@ -70,7 +70,7 @@ namespace BracketMaster.Views
                 // Ad visibility is read from the first setter of the app-wide "AdvertVisibility"
                 // style. That setter must be IsVisible with a bool value, or no interstitial is
                 // shown, though the counter still resets.
-                Setter adVisSetter = (Setter)((Style)Application.Current.Resources["AdvertVisibility"]).Setters[0];
+                Setter adVisSetter = ((Style)Application.Current.Resources["AdvertVisibility"]).Setters[0];
 
                 if (adVisSetter.Property.PropertyName.Equals("IsVisible") && (bool)adVisSetter.Value)
                 {

@@ -269,9 +269,7 @@ namespace BracketMaster.Views.Helpers
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
             // Unknown names give IndexOf -1, so the result is 0.
-            int roundNum = Array.IndexOf(BracketInfo.GetRoundNames(int.Parse((parameter as Label).Text)), value as string) + 1;
-
-            return roundNum;
+            return Array.IndexOf(BracketInfo.GetRoundNames(int.Parse((parameter as Label).Text)), value as string) + 1;
         }
     }
 
