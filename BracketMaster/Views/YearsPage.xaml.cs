@@ -46,17 +46,17 @@ namespace BracketMaster.Views
             TourneyYear tourneyYear = (TourneyYear)((Label)sender).BindingContext;
             if (tourneyYear == null) { return; }
             
-            Game gameOver = new Game { Round=1, RoundGameIdx = 0};
+            Game apexGame = new Game { Round=1, RoundGameIdx = 0};
             if (tourneyYear.Year == BracketInfo.CurrentYear) {
-                gameOver.Round = BracketInfo.CurrentRound;
+                apexGame.Round = BracketInfo.CurrentRound;
             }
             // For 2020 the round is forced to 7, overriding the current-year round set just above.
             if (tourneyYear.Year == 2020) {
-                gameOver.Round = 7;
+                apexGame.Round = 7;
             }
             // Appends a new Game to the year's TeamBirth.Games on every tap; nothing here removes
             // it, so repeated taps keep adding entries to that shared list.
-            tourneyYear.TeamBirth.Games.Add(gameOver);
+            tourneyYear.TeamBirth.Games.Add(apexGame);
             await Navigation.PushAsync(new BracketPage(tourneyYear));
         }
         async void
